@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using LitJson;
 using LuaInterface;
 using UnityEngine;
-using AOT;
 
 //与SDK交互的数据类
 public class SDKData
@@ -79,6 +78,7 @@ public class SDKData
      public void receiveSDKData(String strJsonData)
      {
          YZDebug.Log("接收到SDK数据-->" + strJsonData);
+         YZSingleton<YZUserInfo>.getInstance().setBaseInfo(JsonMapper.ToObject(strJsonData));
      }
 
      public void init()

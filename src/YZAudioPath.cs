@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using YZSettings;
 
 public enum MusicType
 {
