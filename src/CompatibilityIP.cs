@@ -38,8 +38,8 @@ public class CompatibilityIP
 						// false.
 						IPHostEntry host = Dns.GetHostEntry(serverIp);
 						newServerIp = host.AddressList [0].ToString();
-						// Counted as IPv6 only when "::" appears after the first character.
-						if(newServerIp.IndexOf("::")>0)
+						// Counted as IPv6 wherever "::" appears, "::1" included.
+						if(newServerIp.IndexOf("::")>=0)
 						{
 							// IPV6
 							newServerAddressFamily = AddressFamily.InterNetworkV6;

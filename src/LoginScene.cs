@@ -51,6 +51,7 @@ public class LoginScene : MonoBehaviour
         YZEvent.regEvent<Action<string, int, int>>((int)EventType.FILE_LOADED_PROGRESS, updataLoadProgress);
         YZEvent.regEvent<Action<int, int>>((int)EventType.APP_UPDATE_PROGRESS, updataAppProgress);
         YZEvent.regEvent<Action>((int)EventType.DOWNLOAD_FAIL, downLoadFail);
+        YZNetwork.regNetworkCmd(YZProtocol.SC_BASE_INFO, getUserInfoCallback);
         YZTools.addButtonDelegate(btnFacebook, onFacebookClicked);
         YZTools.addButtonDelegate(btnGuest, onGuestClicked);
         YZTools.addButtonDelegate(btnLogin, onLoginClicked);
@@ -89,6 +90,7 @@ public class LoginScene : MonoBehaviour
         YZEvent.unregEvent<Action<string, int, int>>((int)EventType.FILE_LOADED_PROGRESS, updataLoadProgress);
         YZEvent.unregEvent<Action<int, int>>((int)EventType.APP_UPDATE_PROGRESS, updataAppProgress);
         YZEvent.unregEvent<Action>((int)EventType.DOWNLOAD_FAIL, downLoadFail);
+        YZNetwork.unregNetworkCmd(YZProtocol.SC_BASE_INFO, getUserInfoCallback);
     }
 
     void initUI()

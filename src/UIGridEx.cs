@@ -24,6 +24,7 @@ public abstract class UIGridExItem : MonoBehaviour
 	/// </summary>
 	public void updateItemInfo(object info)
 	{
+		setItemInfo(info);
 	}
 }
 
@@ -145,7 +146,7 @@ public class UIGridEx : MonoBehaviour
 	public void reposition()
 	{
 		// Stacks items downward from y = 0; heights 40 and 60 place them at 0 and -40 and end
-		// nOffset at -100.
+		// nOffset at -100, so the widget takes 100, and never less than the minimum.
 		int nOffset = 0;
 
 		for (int i = 0; i < itemList.Count; ++i)
@@ -156,7 +157,7 @@ public class UIGridEx : MonoBehaviour
 				nOffset -= itemList[i].getItemHeight();
 			}
 		}
-		widget.height = nOffset < nMinHeight ? nMinHeight : nOffset;
+		widget.height = -nOffset < nMinHeight ? nMinHeight : -nOffset;
 	}
 
 	/// <summary>

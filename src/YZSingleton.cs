@@ -35,13 +35,16 @@ public class YZSingletonMonoBehaviour<T>
     private static object _lock = new object();
 
     /// <summary>
-    /// Never creates anything; it returns whatever _instance holds, which this class never assigns,
-    /// so it returns null.
+    /// Creates the instance on the first call, on a new GameObject, under the lock.
     /// </summary>
     public static T getInstance()
     {
         lock (_lock)
         {       //此加锁主要确保单例的原子性,但此加锁会使效率降低一些
+            if (_instance == null)
+            {
+                _instance = new GameObject(typeof(T).Name).AddComponent<T>();
+            }
             return _instance;
         }
     }

@@ -38,6 +38,12 @@ public static class YZTools
 
     public static void pcExecute(Action action)
     {
+        #if UNITY_EDITOR || UNITY_STANDALONE
+        if (action != null)
+        {
+            action();
+        }
+        #endif
     }
 
     public static void androidExecute(Action action)

@@ -519,7 +519,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 	}
 
 	public void setAllFunctionOpen(bool bAllFunctionOpen) {
-		this.bAllFunctionOpen = true;
+		this.bAllFunctionOpen = bAllFunctionOpen;
 	}
 
 	public long getRoomCard() {
@@ -584,6 +584,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 		nKeFuLevel = YZTools.getData<int>(userInfo, "highuser" , 0);
 
 		string strMaxCard = YZTools.getData<string>(userInfo, "maxcards");
+		setMaxCard(strMaxCard);
 
 		// "days" here is read from the outer reply, not from the user object.
 		nGoldmineDays = YZTools.getData<int>(data, "days");
@@ -737,6 +738,17 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 	public void updateMaxCard(JsonData data) {
 		if (data != null) {
 			string maxcards = YZTools.getData<string>(data, "maxcards");
+			setMaxCard(maxcards);
+		}
+	}
+
+	void setMaxCard(string strMaxCard) {
+		if (string.IsNullOrEmpty(strMaxCard)) {
+			return;
+		}
+		string[] cards = strMaxCard.Split(',');
+		for (int index = 0; index < cards.Length && index < nMaxCard.Length; ++index) {
+			nMaxCard[index] = Convert.ToInt32(cards[index]);
 		}
 	}
 
@@ -868,6 +880,9 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 	public void parserRoomInfo() {
 		if (roomData == null) {
 			return;
+		}
+		for (int index = 0; index < roomData.Count; ++index) {
+			dictOnlineNum[YZTools.getData<int>(roomData[index], "id")] = YZTools.getData<int>(roomData[index], "num");
 		}
 	}
 
@@ -1014,6 +1029,14 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 	}
 
 	public void setBaseInfo(JsonData data) {
+		strPlatUID = YZTools.getData<string>(data, "platuid");
+		strPlatID = YZTools.getData<string>(data, "plat");
+		strCID = YZTools.getData<string>(data, "cid");
+		strVersion = YZTools.getData<string>(data, "version");
+		strLocalIP = YZTools.getData<string>(data, "imsi");
+		strDeviceUID = YZTools.getData<string>(data, "deviceuid");
+		strModel = YZTools.getData<string>(data, "model");
+		strSSID = YZTools.getData<string>(data, "ssid");
 	}
 
 	string strPlatUID;

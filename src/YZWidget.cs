@@ -209,10 +209,12 @@ public class YZWidget : MonoBehaviour
     
     public void showLoadingWidget()
     {
+        showWidget(loadingWidget);
     }
 
     public void hideLoadingWidget()
     {
+        hideWidget(loadingWidget);
     }
 
     public YZConfirmWidget showConfirmWidget(string strMsg)
