@@ -1,0 +1,61 @@
+#!/bin/bash
+# Stand-in for the game's download site: nginx serving https://gamedown.game-server.example/zjh/ on 127.0.0.1:443
+# from site/, with a self-signed certificate the system (and Mono) trust. Safe to run again.
+set -e
+HOST=gamedown.game-server.example
+DIR=$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)
+RUN=$DIR/run
+CRT=/usr/local/share/ca-certificates/yz-download.crt
+
+MISSING=
+command -v nginx >/dev/null || MISSING="$MISSING nginx"
+command -v openssl >/dev/null || MISSING="$MISSING openssl"
+dpkg -s ca-certificates >/dev/null 2>&1 || MISSING="$MISSING ca-certificates"
+if [ -n "$MISSING" ]; then
+    apt-get update -qq >/dev/null
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $MISSING >/dev/null
+fi
+
+mkdir -p "$RUN"
+if [ ! -s "$RUN/site.crt" ]; then
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=$HOST" \
+        -addext "subjectAltName=DNS:$HOST" -addext "basicConstraints=critical,CA:TRUE" \
+        -keyout "$RUN/site.key" -out "$RUN/site.crt" 2>/dev/null
+    chmod 600 "$RUN/site.key"
+fi
+if ! cmp -s "$RUN/site.crt" "$CRT"; then
+    cp "$RUN/site.crt" "$CRT"
+    update-ca-certificates >/dev/null 2>&1
+fi
+
+grep -qE "^127\.0\.0\.1[[:space:]].*\b$HOST\b" /etc/hosts || echo "127.0.0.1 $HOST" >> /etc/hosts
+
+cat > "$RUN/nginx.conf" <<CONF
+user $(stat -c '%U %G' "$DIR/site");
+worker_processes 1;
+pid $RUN/nginx.pid;
+error_log $RUN/error.log;
+events { worker_connections 64; }
+http {
+    include /etc/nginx/mime.types;
+    access_log $RUN/access.log;
+    client_body_temp_path $RUN/body;
+    proxy_temp_path $RUN/proxy;
+    fastcgi_temp_path $RUN/fastcgi;
+    uwsgi_temp_path $RUN/uwsgi;
+    scgi_temp_path $RUN/scgi;
+    server {
+        listen 127.0.0.1:443 ssl;
+        server_name $HOST;
+        ssl_certificate $RUN/site.crt;
+        ssl_certificate_key $RUN/site.key;
+        root $DIR/site;
+    }
+}
+CONF
+
+if [ -s "$RUN/nginx.pid" ] && kill -0 "$(cat "$RUN/nginx.pid")" 2>/dev/null; then
+    nginx -q -e "$RUN/error.log" -c "$RUN/nginx.conf" -s reload
+else
+    nginx -q -e "$RUN/error.log" -c "$RUN/nginx.conf"
+fi
