@@ -108,12 +108,15 @@ public class LoginSceneBuilder
     public List<string> show()
     {
         List<string> lines = new List<string>();
-        List<UILabel> labels = new List<UILabel>();
-        goLoginScene.GetComponentsInChildren<UILabel>(false, labels);
-        goUIRoot.GetComponentsInChildren<UILabel>(false, labels);
-        foreach (UILabel label in labels)
+        GameObject[] roots = { goLoginScene, goUIRoot };
+        foreach (GameObject goRoot in roots)
         {
-            lines.Add(label.name + ": " + label.text);
+            List<UILabel> labels = new List<UILabel>();
+            goRoot.GetComponentsInChildren<UILabel>(false, labels);
+            foreach (UILabel label in labels)
+            {
+                lines.Add(label.name + ": " + label.text);
+            }
         }
         for (int i = 0; i < goUIRoot.transform.childCount; ++i)
         {
