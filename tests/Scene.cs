@@ -11,7 +11,8 @@ using Xunit;
 
 /// <summary>
 /// The one process-wide login scene, as the start builds it, with the game server stand-in on a
-/// test port. Each test takes it with Scene.start() and steps its frames.
+/// free port. Each test takes it with Scene.start(), which also brings back the server and the
+/// connection that an earlier test may have stopped, and steps its frames.
 /// </summary>
 public static class Scene
 {
@@ -25,6 +26,11 @@ public static class Scene
         if (builder != null)
         {
             startServer();
+            if (!SocketClient.GetInstance().isConnect())
+            {
+                SocketClient.GetInstance().start();
+                Assert.True(runUntil(() => SocketClient.GetInstance().isConnect()), "the socket connects again");
+            }
             return;
         }
         strRunPath = Path.Combine(Path.GetTempPath(), "yz-tests-" + Process.GetCurrentProcess().Id);
