@@ -1,0 +1,196 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class DataTests
+{
+    const string SITE = "https://gamedown.game-server.example/zjh/";
+
+    static List<string> userRows(string strSql)
+    {
+        List<string> rows = new List<string>();
+        YZDatabase.queryUserDB(strSql, sdr =>
+        {
+            while (sdr.Read())
+            {
+                rows.Add(string.Join("|", Enumerable.Range(0, sdr.FieldCount).Select(i => sdr.GetValue(i).ToString())));
+            }
+        });
+        return rows;
+    }
+
+    static string systemDomain()
+    {
+        string strDomain = null;
+        YZDatabase.querySystemDB("select domain from server_domain", sdr =>
+        {
+            if (sdr.Read()) strDomain = sdr.GetString(0);
+        });
+        return strDomain;
+    }
+
+    static void notices(string strJson)
+    {
+        Scene.builder.goLoginScene.GetComponent<LoginScene>().getNoticeDataCallback(LitJson.JsonMapper.ToObject(strJson));
+    }
+
+    [Fact]
+    public void databasesAnswerQueriesStoreNoticesAndKeepTheNewTipsStateTheBadgeShows()
+    {
+        Scene.start();
+        Assert.Equal("game-server.example", systemDomain());
+        Assert.Equal(new[] { "1" }, userRows("select ver from dbver"));
+
+        notices("{\"notices\":[{\"id\":7,\"title\":\"A\",\"content\":\"first\",\"starttime\":\"2024-05-01 10:00:00\",\"endtime\":\"2024-06-01 10:00:00\",\"comment\":1},"
+            + "{\"id\":8,\"title\":\"B\",\"content\":\"second\",\"starttime\":\"2024-05-02 10:00:00\",\"endtime\":\"2024-06-02 10:00:00\",\"comment\":0}]}");
+        Assert.Equal(new[]
+        {
+            "7|A|first  (2024-05-01)|2024-05-01 10:00:00|2024-06-01 10:00:00|1|2",
+            "8|B|second  (2024-05-02)|2024-05-02 10:00:00|2024-06-02 10:00:00|0|1",
+        }, userRows("select * from notice order by id"));
+
+        const int nTips = YZEvent.TIPS_STATE_BASE + 77;
+        GameObject go = new GameObject("dataTipsHost");
+        GameObject imgNew = new GameObject("imgNew");
+        imgNew.transform.parent = go.transform;
+        GameObject labNum = new GameObject("labNum");
+        labNum.transform.parent = imgNew.transform;
+        UILabel label = labNum.AddComponent<UILabel>();
+        go.addNewTips(nTips, () => YZTools.getNewTipsState(nTips), NewTipsType.kTag);
+        Assert.False(imgNew.activeSelf);
+
+        YZTools.setNewTipsSate(nTips, 5);
+        Assert.Equal(5, YZTools.getNewTipsState(nTips));
+        Assert.True(Scene.runUntil(() => imgNew.activeSelf && label.text == "5"), "the badge shows the count");
+        YZTools.setNewTipsSate(nTips, 150);
+        Assert.True(Scene.runUntil(() => label.text == "99+"));
+        // Replaced, not added: one row per uid and event.
+        Assert.Single(userRows("select state from new_state where event_id=" + nTips));
+        YZTools.setNewTipsSate(nTips, 0);
+        Assert.True(Scene.runUntil(() => !imgNew.activeSelf), "the badge hides at 0");
+
+        Object.Destroy(go);
+        Scene.run(0.1f);
+    }
+
+    [Fact]
+    public void noticesKeepSingleQuotesCutLongTimesAndReplaceTheWholeList()
+    {
+        Scene.start();
+        notices("{\"notices\":[{\"id\":1,\"title\":\"x\",\"content\":\"y\",\"starttime\":\"2024-01-01 00:00:00\",\"endtime\":\"2024-01-02 00:00:00\",\"comment\":0}]}");
+        notices("{\"notices\":[{\"id\":9,\"title\":\"It's new\",\"content\":\"don't miss\",\"starttime\":\"2024-05-01 10:00:00.000+08\",\"endtime\":\"2024-06-01 10:00:00.5\",\"comment\":2}]}");
+        Assert.Equal(new[] { "9|It's new|don't miss  (2024-05-01)|2024-05-01 10:00:00|2024-06-01 10:00:00|2|1" },
+            userRows("select * from notice"));
+    }
+
+    static int siteRequests(string strPath)
+    {
+        string strLog = Path.Combine(Application.dataPath, "stubs/download/run/access.log");
+        return File.ReadAllLines(strLog).Count(strLine => strLine.Contains("GET /zjh/" + strPath + "?t="));
+    }
+
+    [Fact]
+    public void systemDatabaseUpdateDownloadsFromTheSiteAndFallsBackToThePackagedCopy()
+    {
+        Scene.start();
+        string strRunDB = YZDatabase.getRunPathSystemDB();
+        int nCalls = 0;
+        // The site's system.db equals the packaged one, so only the site's log tells a download.
+        int nRequests = siteRequests("game/system.db");
+        File.WriteAllText(strRunDB, "junk");
+        Assert.Equal(1, YZDatabase.updateSystemDB("game-server.example", () => nCalls++));
+        Assert.Equal(nRequests + 1, siteRequests("game/system.db"));
+        Assert.Equal(1, nCalls);
+        Assert.Equal("game-server.example", systemDomain());
+
+        File.WriteAllText(strRunDB, "junk");
+        YZDatabase.updateSystemDB("unreachable.invalid", () => nCalls++);
+        Assert.Equal(2, nCalls);
+        Assert.Equal("game-server.example", systemDomain());
+
+        LoginScene scene = Scene.builder.goLoginScene.GetComponent<LoginScene>();
+        File.WriteAllText(strRunDB, "junk");
+        scene.StartCoroutine((System.Collections.IEnumerator)Scene.call(scene, "downloadDatabase"));
+        Assert.True(Scene.runUntil(() => siteRequests("game/system.db") == nRequests + 2
+            && File.Exists(strRunDB) && new FileInfo(strRunDB).Length > 4), "the scene downloads the database");
+        Scene.run(0.5f);
+        Assert.Equal("game-server.example", systemDomain());
+    }
+
+    [Fact]
+    public void downloadPoolFetchesFilesSkipsFinishedOnesAndOnFailureWaitsForTheRetryPrompt()
+    {
+        Scene.start();
+        DownloadPools dp = DownloadPools.getInstance();
+        dp.clearPoolData();
+        dp.startPool();
+        int nCalls = 0, nFails = 0;
+        string strDir = Path.Combine(Scene.strRunPath, "pool");
+        dp.addTask(new DownloadTask(SITE + "server.json", strDir + "/server.json", "md5-server", () => Interlocked.Increment(ref nCalls)));
+        string strSite = File.ReadAllText(Path.Combine(Application.dataPath, "stubs/download/site/zjh/server.json"));
+        // The worker may report the task finished before the response callback has written the file (see the report).
+        Assert.True(Scene.runUntil(() => dp.isDownloadFinished("md5-server") && nCalls == 1
+            && File.Exists(strDir + "/server.json") && File.ReadAllText(strDir + "/server.json") == strSite), "the file downloads");
+
+        dp.addTask(new DownloadTask(SITE + "server.json", strDir + "/again.json", "md5-server", () => Interlocked.Increment(ref nCalls)));
+        Assert.Equal(2, nCalls);
+        Assert.False(File.Exists(strDir + "/again.json"));
+
+        // A host name that can't be parsed fails in the request itself (an unreachable one kills the process: see the report).
+        DownloadTask bad = new DownloadTask("https://bad host/zjh/server.json", strDir + "/bad.json", "md5-bad", () => Interlocked.Increment(ref nFails));
+        dp.addTask(bad);
+        GameObject popup = null;
+        Assert.True(Scene.runUntil(() => (popup = Scene.popup("ConfirmWidget")) != null && popup.activeSelf
+            && popup.transform.FindChild("labContent").GetComponent<UILabel>().text == "更新文件失敗" && nFails == 1), "the retry prompt shows");
+        Assert.Equal("重試", popup.transform.FindChild("btnSure/labSure").GetComponent<UILabel>().text);
+        Assert.False(dp.isDownloadFinished("md5-bad"));
+        dp.deleteTask(bad);
+
+        dp.addTask(new DownloadTask(SITE + "server.json", strDir + "/later.json", "md5-later", null));
+        Thread.Sleep(500);
+        Assert.False(dp.isDownloadFinished("md5-later"), "the pool stopped");
+        Scene.run(0.1f);
+        popup.transform.FindChild("btnSure").gameObject.SendMessage("OnClick");
+        Assert.True(Scene.runUntil(() => dp.isDownloadFinished("md5-later") && popup == null), "the retry closes the prompt and resumes the pool");
+
+        dp.exitPool();
+        dp.clearPoolData();
+    }
+
+    [Fact]
+    public void musicAndEffectSwitchesAreStoredAndMusicStartsHallOrGame()
+    {
+        Scene.start();
+        AudioSource audio = GameObject.Find("_Global").GetComponent<AudioSource>();
+        YZAudio.enableMusic(false, 0);
+        Assert.False(audio.isPlaying);
+        Assert.Equal(1, PlayerPrefs.GetInt("bgSound"));
+        Assert.False(YZAudio.isMusicEnable());
+
+        YZAudio.enableMusic(true, 0);
+        Assert.True(audio.isPlaying);
+        Assert.Equal("hall", audio.clip.name);
+        Assert.Equal(0, PlayerPrefs.GetInt("bgSound"));
+        // Already playing: the switch changes nothing.
+        YZAudio.enableMusic(true, 1);
+        Assert.Equal("hall", audio.clip.name);
+
+        YZAudio.enableMusic(false, 0);
+        YZAudio.enableMusic(true, 1);
+        Assert.True(audio.isPlaying);
+        Assert.Equal("gameNormal", audio.clip.name);
+
+        YZAudio.enableEffect(false);
+        Assert.Equal(1, PlayerPrefs.GetInt("effSound"));
+        Assert.False(YZAudio.isEffectEnable());
+        YZAudio.enableEffect(true);
+        Assert.Equal(0, PlayerPrefs.GetInt("effSound"));
+
+        YZAudio.enableMusic(false, 0);
+        YZAudio.enableMusic(true, 0);
+        Assert.Equal("hall", audio.clip.name);
+    }
+}
