@@ -40,7 +40,11 @@ public static class Scene
         }
         LoginSceneBuilder.setPaths(strRunPath);
         startServer();
-        AppDomain.CurrentDomain.DomainUnload += (sender, e) => stopServer();
+        AppDomain.CurrentDomain.DomainUnload += (sender, e) =>
+        {
+            stopServer();
+            Directory.Delete(strRunPath, true);
+        };
         builder = new LoginSceneBuilder();
         builder.build();
         // Extraction ends in the Lua manager's start, then the login buttons show again.
