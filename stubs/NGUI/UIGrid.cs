@@ -53,36 +53,9 @@ public class UIGrid : MonoBehaviour
 	}
 }
 
+// Only the type is used (its children are cleared by the game's tools).
 public class UITable : MonoBehaviour
 {
-	public bool hideInactive = true;
-	public bool repositionNow = false;
-
-	void Update()
-	{
-		if (repositionNow)
-		{
-			Reposition();
-		}
-	}
-
-	// One column: each child goes below the previous one, by the previous child's widget height.
-	public void Reposition()
-	{
-		repositionNow = false;
-		float fY = 0f;
-		for (int i = 0; i < transform.childCount; ++i)
-		{
-			Transform tf = transform.GetChild(i);
-			if (hideInactive && !tf.gameObject.activeSelf)
-			{
-				continue;
-			}
-			tf.localPosition = new Vector3(0f, fY, tf.localPosition.z);
-			UIWidget widget = tf.GetComponent<UIWidget>();
-			fY -= widget != null ? widget.height : 0;
-		}
-	}
 }
 
 public class UIScrollView : MonoBehaviour
