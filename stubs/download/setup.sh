@@ -57,5 +57,7 @@ CONF
 if [ -s "$RUN/nginx.pid" ] && kill -0 "$(cat "$RUN/nginx.pid")" 2>/dev/null; then
     nginx -q -e "$RUN/error.log" -c "$RUN/nginx.conf" -s reload
 else
+    # A download site left running by another checkout holds the port: stop it first.
+    pkill -f -- "-c .*/stubs/download/run/nginx.conf" && sleep 0.5
     nginx -q -e "$RUN/error.log" -c "$RUN/nginx.conf"
 fi
