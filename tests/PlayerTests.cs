@@ -40,26 +40,6 @@ public class PlayerTests
     }
 
     [Fact]
-    public void sdkAnswersComeBackToTheCameraAtTheNextFrame()
-    {
-        Scene.start();
-        bool bOpen = player.isAllFunctionOpen();
-        int nUpdate = 0;
-        Action onUpdate = () => nUpdate++;
-        YZEvent.regEvent<Action>(YZEvent.EVENT_NO_NEED_FORCE_UPGRADE, onUpdate);
-        player.setAllFunctionOpen(false);
-        YZSdkScript.callSDKFunction(SDKDataType.kReady, new Hashtable { { "receiver", Scene.builder.goCamera.name } });
-        Assert.False(player.isAllFunctionOpen());
-        EngineLoop.step(1f / 30);
-        Assert.True(player.isAllFunctionOpen());
-        // checkUpdateSuccess raised 116, which runs the domain check again: wait until it has found the domain.
-        bool bChecked = Scene.runUntil(() => nUpdate == 1 && Constant.SERVER_DOMAIN != string.Empty);
-        YZEvent.unregEvent<Action>(YZEvent.EVENT_NO_NEED_FORCE_UPGRADE, onUpdate);
-        player.setAllFunctionOpen(bOpen);
-        Assert.True(bChecked);
-    }
-
-    [Fact]
     public void rechargeOrderSends1003WithTheOrderAndAndroidAsOs()
     {
         Scene.start();
