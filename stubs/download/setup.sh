@@ -5,7 +5,6 @@ set -e
 HOST=gamedown.game-server.example
 DIR=$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)
 RUN=$DIR/run
-CRT=/usr/local/share/ca-certificates/yz-download.crt
 
 MISSING=
 command -v nginx >/dev/null || MISSING="$MISSING nginx"
@@ -16,17 +15,20 @@ if [ -n "$MISSING" ]; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $MISSING >/dev/null
 fi
 
-mkdir -p "$RUN"
-if [ ! -s "$RUN/site.crt" ]; then
+# One certificate for the machine, shared by every checkout, so that the trust stores keep one.
+CRT=/usr/local/share/ca-certificates/yz-download.crt
+KEY=/etc/ssl/private/yz-download.key
+if [ ! -s "$CRT" ] || [ ! -s "$KEY" ]; then
+    mkdir -p /etc/ssl/private
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=$HOST" \
         -addext "subjectAltName=DNS:$HOST" -addext "basicConstraints=critical,CA:TRUE" \
-        -keyout "$RUN/site.key" -out "$RUN/site.crt" 2>/dev/null
-    chmod 600 "$RUN/site.key"
-fi
-if ! cmp -s "$RUN/site.crt" "$CRT"; then
-    cp "$RUN/site.crt" "$CRT"
+        -keyout "$KEY" -out "$CRT" 2>/dev/null
+    chmod 600 "$KEY"
     update-ca-certificates >/dev/null 2>&1
 fi
+# Mono's own trust store follows the system's.
+cert-sync /etc/ssl/certs/ca-certificates.crt >/dev/null 2>&1 || true
+mkdir -p "$RUN"
 
 grep -qE "^127\.0\.0\.1[[:space:]].*\b$HOST\b" /etc/hosts || echo "127.0.0.1 $HOST" >> /etc/hosts
 
@@ -47,8 +49,8 @@ http {
     server {
         listen 127.0.0.1:443 ssl;
         server_name $HOST;
-        ssl_certificate $RUN/site.crt;
-        ssl_certificate_key $RUN/site.key;
+        ssl_certificate $CRT;
+        ssl_certificate_key $KEY;
         root $DIR/site;
     }
 }
