@@ -86,10 +86,14 @@ public class DataTests
             userRows("select * from notice"));
     }
 
-    static int siteRequests(string strPath)
+    static int systemVersion()
     {
-        string strLog = Path.Combine(Application.dataPath, "stubs/download/run/access.log");
-        return File.ReadAllLines(strLog).Count(strLine => strLine.Contains("GET /zjh/" + strPath + "?t="));
+        int nVer = 0;
+        YZDatabase.querySystemDB("select ver from dbver", sdr =>
+        {
+            if (sdr.Read()) nVer = sdr.GetInt32(0);
+        });
+        return nVer;
     }
 
     [Fact]
@@ -98,25 +102,22 @@ public class DataTests
         Scene.start();
         string strRunDB = YZDatabase.getRunPathSystemDB();
         int nCalls = 0;
-        // The site's system.db equals the packaged one, so only the site's log tells a download.
-        int nRequests = siteRequests("game/system.db");
+        // The site's system.db is version 2, the packaged one version 1.
         File.WriteAllText(strRunDB, "junk");
         Assert.Equal(1, YZDatabase.updateSystemDB("game-server.example", () => nCalls++));
-        Assert.Equal(nRequests + 1, siteRequests("game/system.db"));
         Assert.Equal(1, nCalls);
+        Assert.Equal(2, systemVersion());
         Assert.Equal("game-server.example", systemDomain());
 
         File.WriteAllText(strRunDB, "junk");
         YZDatabase.updateSystemDB("unreachable.invalid", () => nCalls++);
         Assert.Equal(2, nCalls);
-        Assert.Equal("game-server.example", systemDomain());
+        Assert.Equal(1, systemVersion());
 
         LoginScene scene = Scene.builder.goLoginScene.GetComponent<LoginScene>();
         File.WriteAllText(strRunDB, "junk");
         scene.StartCoroutine((System.Collections.IEnumerator)Scene.call(scene, "downloadDatabase"));
-        Assert.True(Scene.runUntil(() => siteRequests("game/system.db") == nRequests + 2
-            && File.Exists(strRunDB) && new FileInfo(strRunDB).Length > 4), "the scene downloads the database");
-        Scene.run(0.5f);
+        Assert.True(Scene.runUntil(() => systemVersion() == 2), "the scene downloads the database");
         Assert.Equal("game-server.example", systemDomain());
     }
 
