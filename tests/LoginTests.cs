@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -60,6 +61,24 @@ public class LoginTests
         }
     }
 
+    // Runs body, then hides its popup and puts back the server settings it changed.
+    static void keepServerSettings(Action body)
+    {
+        string strIp = Constant.SERVER_IP, strAddress = Constant.SERVER_IPADDRESS, strOldDomain = Constant.SERVER_DOMAIN;
+        try
+        {
+            body();
+        }
+        finally
+        {
+            YZWidget.getInstance().hideConfirmWidget();
+            Scene.run(0.1f);
+            Constant.SERVER_IP = strIp;
+            Constant.SERVER_IPADDRESS = strAddress;
+            Constant.SERVER_DOMAIN = strOldDomain;
+        }
+    }
+
     static void login()
     {
         Application.LoadLevelAsync(string.Empty);
@@ -71,8 +90,7 @@ public class LoginTests
     public void noForcedUpdateFindsTheServerAndOtherStatesShowTheMaintenancePopup()
     {
         Scene.start();
-        string strIp = Constant.SERVER_IP, strAddress = Constant.SERVER_IPADDRESS, strOldDomain = Constant.SERVER_DOMAIN;
-        try
+        keepServerSettings(() =>
         {
             Constant.SERVER_IP = null;
             Constant.SERVER_DOMAIN = string.Empty;
@@ -85,15 +103,7 @@ public class LoginTests
             Assert.Equal("重試", Scene.text("labSure"));
             YZEvent.pushEvent(YZEvent.EVENT_CHECK_DOMAIN_SUCCESS, "{\"state\":2,\"msg\":null}");
             Assert.True(Scene.runUntil(() => Scene.text("labContent") == "服務器處於維護狀態中,請稍候重試!"));
-        }
-        finally
-        {
-            YZWidget.getInstance().hideConfirmWidget();
-            Scene.run(0.1f);
-            Constant.SERVER_IP = strIp;
-            Constant.SERVER_IPADDRESS = strAddress;
-            Constant.SERVER_DOMAIN = strOldDomain;
-        }
+        });
     }
 
     [Fact]
@@ -102,39 +112,36 @@ public class LoginTests
         Scene.start();
         List<string> domains = (List<string>)Scene.field(scene(), "domainList");
         List<string> saved = new List<string>(domains);
-        string strIp = Constant.SERVER_IP, strAddress = Constant.SERVER_IPADDRESS, strOldDomain = Constant.SERVER_DOMAIN;
-        try
+        keepServerSettings(() =>
         {
-            domains.Clear();
-            domains.AddRange(new[] { "gone.invalid", strDomain });
-            Constant.SERVER_IP = null;
-            sdkReady();
-            Assert.True(Scene.runUntil(() => Constant.SERVER_IP == "127.0.0.1", 15));
-            Assert.Equal(strDomain, Constant.SERVER_DOMAIN);
+            try
+            {
+                domains.Clear();
+                domains.AddRange(new[] { "gone.invalid", strDomain });
+                Constant.SERVER_IP = null;
+                sdkReady();
+                Assert.True(Scene.runUntil(() => Constant.SERVER_IP == "127.0.0.1", 15));
+                Assert.Equal(strDomain, Constant.SERVER_DOMAIN);
 
-            domains.RemoveAt(1);
-            Constant.SERVER_IP = null;
-            sdkReady();
-            Assert.True(Scene.runUntil(() => Scene.text("labContent") == "當前網絡狀態較差，請檢查您的網絡設置後重試!", 15));
-            Assert.Equal(string.Empty, Constant.SERVER_DOMAIN);
-            Assert.Null(Constant.SERVER_IP);
+                domains.RemoveAt(1);
+                Constant.SERVER_IP = null;
+                sdkReady();
+                Assert.True(Scene.runUntil(() => Scene.text("labContent") == "當前網絡狀態較差，請檢查您的網絡設置後重試!", 15));
+                Assert.Equal(string.Empty, Constant.SERVER_DOMAIN);
+                Assert.Null(Constant.SERVER_IP);
 
-            domains.Add(strDomain);
-            // The popup's buttons take clicks once its Start has run, a frame after it shows.
-            Scene.run(0.1f);
-            Scene.click("btnSure");
-            Assert.True(Scene.runUntil(() => Constant.SERVER_IP == "127.0.0.1" && Scene.popup("ConfirmWidget") == null, 15));
-        }
-        finally
-        {
-            domains.Clear();
-            domains.AddRange(saved);
-            YZWidget.getInstance().hideConfirmWidget();
-            Scene.run(0.1f);
-            Constant.SERVER_IP = strIp;
-            Constant.SERVER_IPADDRESS = strAddress;
-            Constant.SERVER_DOMAIN = strOldDomain;
-        }
+                domains.Add(strDomain);
+                // The popup's buttons take clicks once its Start has run, a frame after it shows.
+                Scene.run(0.1f);
+                Scene.click("btnSure");
+                Assert.True(Scene.runUntil(() => Constant.SERVER_IP == "127.0.0.1" && Scene.popup("ConfirmWidget") == null, 15));
+            }
+            finally
+            {
+                domains.Clear();
+                domains.AddRange(saved);
+            }
+        });
     }
 
     [Fact]
