@@ -91,12 +91,6 @@ public class UIInput : MonoBehaviour
 		get { return strValue; }
 		set { strValue = value == null ? "" : value; }
 	}
-
-	// Ends the input, as the player leaving the field does: runs onFinishedInput.
-	public void Submit()
-	{
-		EventDelegate.Execute(onFinishedInput);
-	}
 }
 
 public class UIButton : MonoBehaviour

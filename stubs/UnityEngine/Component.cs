@@ -24,8 +24,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component { return goOwner.GetComponent<T>(); }
         public Component GetComponent(Type type) { return goOwner.GetComponent(type); }
         public Component GetComponent(string type) { return goOwner.GetComponent(type); }
-        public T[] GetComponents<T>() where T : Component { return goOwner.GetComponents<T>(); }
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) where T : Component
         {
             goOwner.GetComponentsInChildren<T>(includeInactive, result);

@@ -102,16 +102,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>() where T : Component
-        {
-            List<T> lstResult = new List<T>();
-            foreach (Component comp in lstComponents)
-            {
-                if (comp is T) lstResult.Add((T)comp);
-            }
-            return lstResult.ToArray();
-        }
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) where T : Component
         {
             result.Clear();

@@ -59,33 +59,6 @@ namespace UnityEngine
                 (float)(cy * cx * sz - sy * sx * cz), (float)(cy * cx * cz + sy * sx * sz));
         }
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                double fSinX = Math.Max(-1.0, Math.Min(1.0, 2.0 * (w * x - y * z)));
-                double fX = Math.Asin(fSinX), fY, fZ = 0.0;
-                if (Math.Abs(fSinX) < 0.9999)
-                {
-                    fY = Math.Atan2(2.0 * (x * z + w * y), 1.0 - 2.0 * (x * x + y * y));
-                    fZ = Math.Atan2(2.0 * (x * y + w * z), 1.0 - 2.0 * (x * x + z * z));
-                }
-                else
-                {
-                    fY = Math.Atan2(-2.0 * (x * z - w * y), 1.0 - 2.0 * (y * y + z * z));
-                }
-                return new Vector3(toDegrees(fX), toDegrees(fY), toDegrees(fZ));
-            }
-        }
-
-        static float toDegrees(double fRadians)
-        {
-            double fDeg = fRadians * 180.0 / Math.PI;
-            fDeg = fDeg % 360.0;
-            if (fDeg < 0.0) fDeg += 360.0;
-            return (float)Math.Round(fDeg, 4) % 360f;
-        }
-
         public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
     }
 
