@@ -162,7 +162,7 @@ public static class YZTools
             {
                 objDest = temp;
             }
-            else if (type == typeof(JsonData))
+            else if (type == typeof(JsonData) || type == typeof(object))
             {
                 objDest = data[key];
             }

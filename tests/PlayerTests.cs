@@ -284,7 +284,7 @@ public class PlayerTests
     public void jsonReadsParseTheTypeOrGiveTheDefault()
     {
         Scene.start();
-        JsonData data = json("{'n':'5','l':12345678901,'f':'1.5','b':true,'s':7,'bad':'x','none':null,'list':[3,'4']}");
+        JsonData data = json("{'gold':1500,'n':'5','l':12345678901,'f':'1.5','b':true,'s':7,'bad':'x','none':null,'list':[3,'4']}");
         Assert.Equal(5, data.getData<int>("n"));
         Assert.Equal(12345678901L, data.getData<long>("l"));
         Assert.Equal(1.5f, data.getData<float>("f"));
@@ -293,6 +293,8 @@ public class PlayerTests
         Assert.Same(data["list"], data.getData<JsonData>("list"));
         Assert.Equal(9, data.getData("bad", 9));
         Assert.Equal(8, data.getData("none", 8));
+        Assert.Equal(1500, (int)(JsonData)data.getJsonData("gold", 7));
+        Assert.Equal(8, data.getJsonData("none", 8));
         Assert.Equal("d", ((JsonData)null).getData("n", "d"));
         Assert.Equal(4, data["list"].getData<int>(1));
         Assert.Equal(6, data["list"].getData(2, 6));
