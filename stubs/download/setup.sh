@@ -10,6 +10,8 @@ MISSING=
 command -v nginx >/dev/null || MISSING="$MISSING nginx"
 command -v openssl >/dev/null || MISSING="$MISSING openssl"
 dpkg -s ca-certificates >/dev/null 2>&1 || MISSING="$MISSING ca-certificates"
+# Mono runs the program, its tests and cert-sync below; Mono.Data.Sqlite is the game's database.
+command -v mono >/dev/null && [ -f /usr/lib/mono/4.5/Mono.Data.Sqlite.dll ] || MISSING="$MISSING mono-devel libmono-sqlite4.0-cil"
 if [ -n "$MISSING" ]; then
     apt-get update -qq >/dev/null
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $MISSING >/dev/null
