@@ -172,8 +172,8 @@ public class LoginTests
             {
                 Assert.True(File.Exists(Path.Combine(strRun, strLine.Split('|')[0])), strLine);
             }
-            Assert.Equal(0.8f, progress.value);
-            Assert.Contains("正在解壓資源   80%", texts);
+            Assert.Equal(5f / 6, progress.value);
+            Assert.Contains("正在解壓資源   83%", texts);
             Assert.Equal(1L, sql(strUserDB, "select count(*) from new_state where uid=-2"));
             Assert.True((bool)Scene.field(YZLuaManager.getInstance(), "bInit"));
         }

@@ -49,6 +49,8 @@ public static class Scene
         builder.build();
         // Extraction ends in the Lua manager's start, then the login buttons show again.
         Assert.True(runUntil(() => (bool)field(YZLuaManager.getInstance(), "bInit") && find("btnGuest") != null, 20), "the files are extracted");
+        // Then the common bundle loads (no sign of it but time), and the buttons show once more.
+        runUntil(() => false, 0.5);
     }
 
     /// <summary>
