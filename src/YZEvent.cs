@@ -123,6 +123,7 @@ public class YZEvent : MonoBehaviour
 	{
         _instance = this.transform.GetComponent<YZEvent>();
         mapDelegate.Clear();
+        lock (eventList)
         eventList.Clear();
 	}
 
@@ -204,6 +205,7 @@ public class YZEvent : MonoBehaviour
     /// </summary>
     static public void pushEvent(int nEventID)
     {
+        lock (eventList)
         eventList.Add(()=>
         {
             YZEvent event1 = YZEvent.getInstance();
@@ -248,6 +250,7 @@ public class YZEvent : MonoBehaviour
     [NoToLuaAttribute]
     static public void pushEvent<T>(int nEventID, T obj)
     {
+        lock (eventList)
         eventList.Add(()=>
         {
             YZEvent event1 = YZEvent.getInstance();
@@ -288,6 +291,7 @@ public class YZEvent : MonoBehaviour
     [NoToLuaAttribute]
     static public void pushEvent<T1,T2>(int nEventID, T1 obj1, T2 obj2)
     {
+        lock (eventList)
         eventList.Add(()=>
         {
             YZEvent event1 = YZEvent.getInstance();
@@ -326,6 +330,7 @@ public class YZEvent : MonoBehaviour
     [NoToLuaAttribute]
     static public void pushEvent<T1,T2,T3>(int nEventID, T1 obj1, T2 obj2, T3 obj3)
     {
+        lock (eventList)
         eventList.Add(()=>
         {
             YZEvent event1 = YZEvent.getInstance();
@@ -361,6 +366,7 @@ public class YZEvent : MonoBehaviour
 	/// </summary>
 	void Update()
     {
+        lock (eventList)
         if (eventList.Count > 0)
         {
             Action action = eventList[0];

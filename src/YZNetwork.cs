@@ -149,6 +149,7 @@ public class YZNetwork : AbstractNetCallback {
              if (20000 != msg.nCmdId)
                  return;
          }
+         lock (messageList)
          switch (msg.nCmdId)
          {
              //广播
@@ -167,6 +168,7 @@ public class YZNetwork : AbstractNetCallback {
     {
         // Only one message is handled per frame, and command replies always drain before any
         // broadcast.
+        lock (messageList)
         if (messageList.Count > 0 )
         {
             Message msg = messageList[0] ;
