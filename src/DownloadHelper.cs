@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Threading;
 using UnityEngine;
 
 public class DownloadHelper
@@ -8,7 +9,7 @@ public class DownloadHelper
 	private string strUrl = string.Empty;
 	private string strSavePath = string.Empty;
 	
-	public bool isDone;
+	public volatile bool isDone;
 	public string error = string.Empty;
 
 	public DownloadHelper(string strUrl, string strSavePath)
@@ -41,12 +42,18 @@ public class DownloadHelper
 			if (!asyncResult.IsCompleted)
 			{
 				YZDebug.Log("请求超时...");
+				request.Abort();
 				error = "request is Time out";
 				isDone = true;
 				// 停止更新
 				DownloadPools.getInstance().stopPool();
 				// push event
 				YZEvent.pushEvent(YZEventType.RESOURCE_FINISH);
+			}
+			// 等待文件写完
+			while (!isDone)
+			{
+				Thread.Sleep(10);
 			}
 		}
 		catch (System.Exception ex)
@@ -70,35 +77,48 @@ public class DownloadHelper
 			isDone = true;
 			return;
 		}
-		HttpWebResponse response = request.EndGetResponse(ar) as HttpWebResponse;
-		if (response.StatusCode != HttpStatusCode.OK)
+		FileStream stream = null;
+		Stream resStream = null;
+		try
 		{
-			response.Close();
+			HttpWebResponse response = request.EndGetResponse(ar) as HttpWebResponse;
+			if (response.StatusCode != HttpStatusCode.OK)
+			{
+				response.Close();
+				error = "response error!";
+				isDone = true;
+				return;
+			}
+			string dir = Path.GetDirectoryName(strSavePath);
+			if (!Directory.Exists(dir))
+			{
+				Directory.CreateDirectory(dir);
+			}
+			byte[] buffer = new byte[1024];
+			stream = new FileStream(strSavePath, FileMode.Create);
+			resStream = response.GetResponseStream();
+			int n = resStream.Read(buffer, 0 , 1024);
+			while (n > 0)
+			{
+				stream.Write(buffer, 0, n);
+				stream.Flush();
+				n = resStream.Read(buffer, 0 , 1024);
+			}
+			resStream.Close();
+			resStream.Dispose();
+			stream.Close();
+			stream.Dispose();
+			request.Abort();
+			error = string.Empty;
+			isDone = true;
+		}
+		catch (System.Exception ex)
+		{
+			YZDebug.Log(ex.Message);
+			if (stream != null) stream.Close();
+			if (resStream != null) resStream.Close();
 			error = "response error!";
 			isDone = true;
-			return;
 		}
-		string dir = Path.GetDirectoryName(strSavePath);
-		if (!Directory.Exists(dir))
-		{
-			Directory.CreateDirectory(dir);
-		}
-		byte[] buffer = new byte[1024];
-		FileStream stream = new FileStream(strSavePath, FileMode.Create);
-		Stream resStream = response.GetResponseStream();
-		int n = resStream.Read(buffer, 0 , 1024);
-		while (n > 0)
-		{
-			stream.Write(buffer, 0, n);
-			stream.Flush();
-			n = resStream.Read(buffer, 0 , 1024);
-		}
-		resStream.Close();
-		resStream.Dispose();
-		stream.Close();
-		stream.Dispose();
-		request.Abort();
-		error = string.Empty;
-		isDone = true;
 	}
 }

@@ -74,8 +74,8 @@ public class DownloadPools {
 			if(bStartPool)
 			{
 				stopPool();
-				// Waits for nMaxThread to be 0 before building new workers, so the old worker
-				// count must be dropped to 0 elsewhere for a restart to proceed.
+				// Waits for nMaxThread to be 0 before building new workers: each old worker
+				// drops the count as it ends.
 				while(!canStart())
 				{
 					Thread.Sleep(100);
@@ -112,9 +112,11 @@ public class DownloadPools {
 
 		bExitPool = false;
 		bStartPool = true;
-		// Thread.Start throws if this thread was started before and has not yet cleared
-		// managerThread on exit.
-		managerThread.Start();
+		// A running manager takes the restart itself.
+		if (!managerThread.IsAlive)
+		{
+			managerThread.Start();
+		}
 	}
 	
 	public void stopPool()
@@ -137,7 +139,7 @@ public class DownloadPools {
 		}
 		// A file already finished, matched by its MD5, is not queued again; its callback runs at
 		// once on the caller's thread.
-		if (finisheds.Contains(task.strMD5)) {
+		if (isDownloadFinished(task.strMD5)) {
 			if (task.callback != null) {
 				task.callback();
 			}
@@ -160,19 +162,25 @@ public class DownloadPools {
 	}
 	
 	public void clearPoolData() {
-		tasks.Clear();
-		finisheds.Clear();
+		lock (taskLock)
+		{
+			tasks.Clear();
+			finisheds.Clear();
+		}
 	}
 
 	public bool isDownloadFinished(string strMD5) {
+		lock (taskLock)
 		return finisheds.Contains(strMD5);
 	}
 
 	public int getFinishedCount() {
+		lock (taskLock)
 		return finisheds.Count;
 	}
 
 	public void addToFinished(string strMD5) {
+		lock (taskLock)
 		finisheds.Add(strMD5);
 	}
 	
@@ -195,8 +203,15 @@ public class DownloadPools {
 	private void downloadFile() {
 		while (true)
 		{
-			// Polls every 100 ms; while stopped, queued tasks wait and nothing is taken.
+			// Polls every 100 ms; while stopped, queued tasks wait and nothing is taken. A restart
+			// or an exit ends the worker.
 			Thread.Sleep(100);
+
+			if (bStartPool || managerThread == null)
+			{
+				nMaxThread--;
+				break;
+			}
 
 			if (bStopPool)
 			{
@@ -220,6 +235,7 @@ public class DownloadPools {
 				}
 			} else {
 				log("download finished:--->" + task.strDest);
+				lock (taskLock)
 				finisheds.Add(task.strMD5);
 				if (task.callback != null) {
 					task.callback();

@@ -128,19 +128,24 @@ public class DataTests
         DownloadPools dp = DownloadPools.getInstance();
         dp.clearPoolData();
         dp.startPool();
-        int nCalls = 0, nFails = 0;
+        int nCalls = 0, nFails = 0, nMissing = 0;
         string strDir = Path.Combine(Scene.strRunPath, "pool");
-        dp.addTask(new DownloadTask(SITE + "server.json", strDir + "/server.json", "md5-server", () => Interlocked.Increment(ref nCalls)));
+        string strWritten = null;
+        // The task is finished, and its callback runs, once the whole file is written.
+        dp.addTask(new DownloadTask(SITE + "server.json", strDir + "/server.json", "md5-server", () =>
+        {
+            try { strWritten = File.ReadAllText(strDir + "/server.json"); } catch (IOException) { }
+            Interlocked.Increment(ref nCalls);
+        }));
         string strSite = File.ReadAllText(Path.Combine(Application.dataPath, "stubs/download/site/zjh/server.json"));
-        // The worker may report the task finished before the response callback has written the file (see the report).
-        Assert.True(Scene.runUntil(() => dp.isDownloadFinished("md5-server") && nCalls == 1
-            && File.Exists(strDir + "/server.json") && File.ReadAllText(strDir + "/server.json") == strSite), "the file downloads");
+        Assert.True(Scene.runUntil(() => dp.isDownloadFinished("md5-server") && nCalls == 1), "the file downloads");
+        Assert.Equal(strSite, strWritten);
 
         dp.addTask(new DownloadTask(SITE + "server.json", strDir + "/again.json", "md5-server", () => Interlocked.Increment(ref nCalls)));
         Assert.Equal(2, nCalls);
         Assert.False(File.Exists(strDir + "/again.json"));
 
-        // A host name that can't be parsed fails in the request itself (an unreachable one kills the process: see the report).
+        // A host name that can't be parsed fails in the request itself.
         DownloadTask bad = new DownloadTask("https://bad host/zjh/server.json", strDir + "/bad.json", "md5-bad", () => Interlocked.Increment(ref nFails));
         dp.addTask(bad);
         GameObject popup = null;
@@ -157,7 +162,20 @@ public class DataTests
         popup.transform.FindChild("btnSure").gameObject.SendMessage("OnClick");
         Assert.True(Scene.runUntil(() => dp.isDownloadFinished("md5-later") && popup == null), "the retry closes the prompt and resumes the pool");
 
+        // The exit ends the worker; the pool starts again, and a start while it runs restarts it.
         dp.exitPool();
+        Assert.True(Scene.runUntil(() => (int)Scene.field(dp, "nMaxThread") == 0), "the worker ends");
+        dp.startPool();
+        dp.startPool();
+        // A missing file fails and is retried, never finished.
+        dp.addTask(new DownloadTask(SITE + "missing.json", strDir + "/missing.json", "md5-missing", () => Interlocked.Increment(ref nMissing)));
+        dp.addTask(new DownloadTask(SITE + "server.json", strDir + "/restart.json", "md5-restart", null));
+        Assert.True(Scene.runUntil(() => dp.isDownloadFinished("md5-restart") && nMissing > 1), "the pool runs again");
+        Assert.False(dp.isDownloadFinished("md5-missing"));
+        Assert.False(File.Exists(strDir + "/missing.json"));
+
+        dp.exitPool();
+        Assert.True(Scene.runUntil(() => (int)Scene.field(dp, "nMaxThread") == 0), "the worker ends");
         dp.clearPoolData();
     }
 
