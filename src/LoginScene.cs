@@ -370,10 +370,10 @@ public class LoginScene : MonoBehaviour
                 }
                 // Notices are inserted in server order with a descending last column, so the first
                 // notice gets the highest number: with 3 notices the values are 3, 2, 1.
-                // Start_time.Substring(0, 10) throws when starttime is missing ("null" has only 4
-                // characters) or shorter than 10 characters.
+                // The content gets the first 10 characters of start_time, the date, or all of a
+                // shorter value such as the default "null".
                 string sqliteData = string.Format("insert into notice values('{0}','{1}','{2}','{3}','{4}','{5}','{6}');\r\n",
-                    id, escapeSql(title), escapeSql(content + "  (" + start_time.Substring(0, 10) + ")"), escapeSql(start_time), escapeSql(end_time), comment, notice_num);
+                    id, escapeSql(title), escapeSql(content + "  (" + start_time.Substring(0, Math.Min(10, start_time.Length)) + ")"), escapeSql(start_time), escapeSql(end_time), comment, notice_num);
                 strNoticeData += sqliteData;
                 notice_num--;
             }
@@ -870,6 +870,7 @@ public class LoginScene : MonoBehaviour
                 else
                 {
                     YZDebug.Log("超时...");
+                    www.Dispose();
                 }
             }
             else
@@ -989,6 +990,7 @@ public class LoginScene : MonoBehaviour
         if (bTimeOut || !string.IsNullOrEmpty(www.error))
         {
             YZTools.copyFile(strSystemDB, strTargetDB);
+            www.Dispose();
             YZDebug.Log("database update failed!");
         }
         else

@@ -69,7 +69,7 @@ public class YZDatabase
 		string dstPath = string.Format("{0}/{1}", strRunPath, YZGame.SYSTEM_DB);
 		long nSize = 0;
 		if (File.Exists(dstPath))
-			YZTools.getFileLength(dstPath);//强制初始化
+			nSize = YZTools.getFileLength(dstPath);
 		if (0 == nSize)
 		{
 			YZTools.copyFile(srcPath, dstPath);

@@ -84,6 +84,9 @@ public class DataTests
         notices("{\"notices\":[{\"id\":9,\"title\":\"It's new\",\"content\":\"don't miss\",\"starttime\":\"2024-05-01 10:00:00.000+08\",\"endtime\":\"2024-06-01 10:00:00.5\",\"comment\":2}]}");
         Assert.Equal(new[] { "9|It's new|don't miss  (2024-05-01)|2024-05-01 10:00:00|2024-06-01 10:00:00|2|1" },
             userRows("select * from notice"));
+        // A notice without times keeps the "null" default.
+        notices("{\"notices\":[{\"id\":3,\"title\":\"t\",\"content\":\"c\",\"starttime\":null,\"endtime\":null,\"comment\":0}]}");
+        Assert.Equal(new[] { "3|t|c  (null)|null|null|0|1" }, userRows("select * from notice"));
     }
 
     static int systemVersion()

@@ -276,7 +276,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void initUserDBOverwritesTheRunCopyOnlyWhenThePackagedVersionIsNewer()
+    public void initDatabasesOverwriteTheRunCopiesOnlyWhenThePackagedVersionIsNewer()
     {
         Scene.start();
         string strRunDB = Path.Combine(Scene.strRunPath, "assets/user.db");
@@ -302,6 +302,11 @@ public class LoginTests
             YZDatabase.init(null);
             Assert.Equal(0L, sql(strRunDB, "select count(*) from new_state where uid=-1"));
             Assert.Equal(1L, sql(strRunDB, "select ver from dbver"));
+
+            // So is the system database: a newer run copy, as the site's update leaves it, stays.
+            sql(strSystemDB, "update dbver set ver=2");
+            YZDatabase.init(null);
+            Assert.Equal(2L, sql(strSystemDB, "select ver from dbver"));
         }
         finally
         {
