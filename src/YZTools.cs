@@ -22,6 +22,8 @@ public static class YZTools
 
     static object lockTimestamp = new object();
 
+    static long nLastUniqueID = 0;
+
     public static string getBundlePath(string strBundle)
     {
         string strPath = string.Format("{0}/Bundle/{1}.assetbundle",getRunPath(), strBundle);
@@ -90,7 +92,7 @@ public static class YZTools
             float nTemp = nValue / 100000000;
             return string.Format("{0}{1}", nTemp, "亿");
         }
-        else if (nValue >= 10000 || nValue < -100000)
+        else if (nValue >= 10000 || nValue <= -10000)
         {
             float nTemp = nValue / 10000;
             return string.Format("{0}{1}", nTemp, "万");
@@ -1107,6 +1109,11 @@ public static class YZTools
         {
             DateTime centuryBegin = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
             long longResult = (long)(DateTime.Now - centuryBegin).TotalMilliseconds;
+            if (longResult <= nLastUniqueID)
+            {
+                longResult = nLastUniqueID + 1;
+            }
+            nLastUniqueID = longResult;
             return longResult;
         }
     }
@@ -1131,7 +1138,7 @@ public static class YZTools
             string key = entry.Key.ToString();
             System.Object value = entry.Value;
 
-            json.Append("\"" + key + "\":\"" + filterChar(value + string.Empty) + "\",");
+            json.Append("\"" + filterChar(key) + "\":\"" + filterChar(value + string.Empty) + "\",");
         }
 
         json.Remove(json.Length - 1, 1);
@@ -1142,6 +1149,7 @@ public static class YZTools
 
     static string filterChar(string value)
     {
+        value = value.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r");
         if (value.Contains("\""))
         {
             return value.Replace("\"", "\\\"");
@@ -1412,7 +1420,7 @@ public static class YZTools
     {
         try
         {
-            FileStream fs = new FileStream(strFilePath, System.IO.FileMode.Open);
+            FileStream fs = new FileStream(strFilePath, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
             System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
 

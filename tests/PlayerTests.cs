@@ -272,7 +272,7 @@ public class PlayerTests
     public void unitsSwitchToYiAndWanAtTheirThresholds()
     {
         Scene.start();
-        Assert.Equal(new[] { "2亿", "-1亿", "9999万", "1万", "9999", "-99999", "-100000", "-10万" },
+        Assert.Equal(new[] { "2亿", "-1亿", "9999万", "1万", "9999", "-9万", "-10万", "-10万" },
             new long[] { 250000000, -100000000, 99999999, 19999, 9999, -99999, -100000, -100001 }.Select(n => n.toIntUnit()));
         Assert.Equal("1万", "12345".toIntUnit());
         Assert.Equal(new[] { "2.50亿", "-1.00亿", "10.00万", "99999", "-100000", "-10.00万" },
