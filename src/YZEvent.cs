@@ -127,7 +127,7 @@ public class YZEvent : MonoBehaviour
         eventList.Clear();
 	}
 
-    void OnDestory()
+    void OnDestroy()
     {
         _instance = null;
     }
@@ -371,14 +371,14 @@ public class YZEvent : MonoBehaviour
         {
             Action action = eventList[0];
 
+            // The entry is removed before running, so a handler that throws loses only its own
+            // event.
+            eventList.RemoveAt(0);
+
             if (action != null)
             {
                 action();
             }
-
-            // The entry is removed after running, so if a handler throws, the same entry stays at
-            // the head and runs again next frame.
-            eventList.RemoveAt(0);
         }
 	}
 }

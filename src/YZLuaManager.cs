@@ -93,7 +93,7 @@ public class YZLuaManager : MonoBehaviour
         return luaObj;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         YZEvent.unregEvent<Action<object, float>>(YZEvent.EVENT_DESTORY_OBJECT, destroyLuaObject);
 

@@ -251,6 +251,12 @@ public class NetworkTests
             Assert.Equal(7, nTyped);
             Assert.Equal("x", objGot);
 
+            // A handler that throws, here on a value of another type, loses only its own event.
+            YZEvent.pushEvent(911, "eight");
+            YZEvent.pushEvent(912, (object)"y");
+            drainEvents();
+            Assert.Equal("y", objGot);
+
             YZEvent.regEvent(910, other);
             YZEvent.unregEvent(910, null);
             YZEvent.pushEvent(910);
