@@ -40,6 +40,12 @@ public class YZFramesAnimation : MonoBehaviour
         clearAnimation();
     }
 
+    // Deactivation stops the coroutine, so the animation no longer plays.
+    void OnDisable()
+    {
+        bPlaying = false;
+    }
+
     /// <summary>
     /// Hides the sprite, waits for fDelay, then shows frames 1..nTotal at fDetal seconds each;
     /// repeats while bRepeat and calls the callback at the end.
@@ -87,6 +93,7 @@ public class YZFramesAnimation : MonoBehaviour
         while (bRepeat);
 
         frameSprite.enabled = false;
+        bPlaying = false;
 
         if (callback != null)
         {
@@ -117,11 +124,10 @@ public class YZFramesAnimation : MonoBehaviour
             return;
         }
 
-        bPlaying = true;
-        
-        // Coroutines cannot start on an inactive object, so the call only marks it as playing.
+        // Coroutines cannot start on an inactive object, so the call does nothing there.
         if (gameObject.activeInHierarchy)
         {
+            bPlaying = true;
             StartCoroutine("updateFrames");
         }
     }

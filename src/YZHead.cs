@@ -27,8 +27,7 @@ public class YZHead : MonoBehaviour
 
 	public void load(string strUrl, int nSex) 
 	{
-		// A second load stops the pending download; both loads can still finish, and whichever
-		// ends last sets the texture.
+		// A second load stops the pending download, so only the newest avatar sets the texture.
 		this.strUrl = strUrl;
 
 		if (bDownloading) 
@@ -45,6 +44,7 @@ public class YZHead : MonoBehaviour
 
         if (!string.IsNullOrEmpty(strUrl))
         {
+            bDownloading = true;
             StartCoroutine("downloadImage");
         }
 	}
@@ -81,6 +81,8 @@ public class YZHead : MonoBehaviour
 
         if (string.IsNullOrEmpty(www.error))
         {
+            // A default still loading must not replace the avatar.
+            StopCoroutine("loadDefault");
             SetTexture(www.texture);
 
             // Only fresh downloads are written; a cache hit is not written back again.
@@ -91,6 +93,7 @@ public class YZHead : MonoBehaviour
         }
 
         www.Dispose();
+        bDownloading = false;
 	}
 
 	private void SetTexture(Texture2D texture)

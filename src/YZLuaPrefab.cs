@@ -89,8 +89,8 @@ public class YZLuaPrefab : MonoBehaviour
     }
 
     /// <summary>
-    /// OnDestroy is called before its own reference is released; the update reference is never
-    /// released here.
+    /// OnDestroy is called before its own reference is released, then the function references
+    /// and the table are released.
     /// </summary>
     void OnDestroy()
     {
@@ -111,6 +111,12 @@ public class YZLuaPrefab : MonoBehaviour
             start = null;
         }
 
+        if (update != null)
+        {
+            update.Dispose();
+            update = null;
+        }
+
         if (onEnable != null)
         {
             onEnable.Dispose();
@@ -127,6 +133,12 @@ public class YZLuaPrefab : MonoBehaviour
         {
             onDestroy.Dispose();
             onDestroy = null;
+        }
+
+        if (luaObj != null)
+        {
+            luaObj.Dispose();
+            luaObj = null;
         }
     }
 }

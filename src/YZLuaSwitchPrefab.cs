@@ -73,9 +73,11 @@ public class YZLuaSwitchPrefab : MonoBehaviour
     /// </summary>
     public void show(int nParam)
     {
-        if (luaObj.GetLuaFunction("OnShow") != null)
+        LuaFunction onShow = luaObj.GetLuaFunction("OnShow");
+        if (onShow != null)
         {
-            luaObj.GetLuaFunction("OnShow").Call<LuaTable, int>(luaObj, nParam);
+            onShow.Call<LuaTable, int>(luaObj, nParam);
+            onShow.Dispose();
             YZDebug.Log("nParam="+nParam.ToString());
         }
 
@@ -147,6 +149,12 @@ public class YZLuaSwitchPrefab : MonoBehaviour
             start = null;
         }
 
+        if (update != null)
+        {
+            update.Dispose();
+            update = null;
+        }
+
         if (onEnable != null)
         {
             onEnable.Dispose();
@@ -163,6 +171,12 @@ public class YZLuaSwitchPrefab : MonoBehaviour
         {
             onDestroy.Dispose();
             onDestroy = null;
+        }
+
+        if (luaObj != null)
+        {
+            luaObj.Dispose();
+            luaObj = null;
         }
     }
 
@@ -211,10 +225,12 @@ public class YZLuaSwitchPrefab : MonoBehaviour
     }
 
     /// <summary>
-    /// Only escapes double quotes; values are passed through otherwise unchanged.
+    /// Escapes backslashes, line breaks and double quotes; values are passed through otherwise
+    /// unchanged.
     /// </summary>
     private string filterChar(string value)
     {
+        value = value.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r");
         if (value.Contains("\""))
         {
             return value.Replace("\"", "\\\"");

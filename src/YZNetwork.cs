@@ -231,7 +231,7 @@ public class YZNetwork : AbstractNetCallback {
              }
              bOnBackground = false;
              //离开游戏时间超过5秒，重连服务器
-             if(nCurTime - nStopTime > 5)
+             if(nStopTime > 0 && nCurTime - nStopTime > 5)
              {
                  YZEvent.pushEvent(102);
              }

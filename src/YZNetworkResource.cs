@@ -13,6 +13,7 @@ public class YZNetworkResource : MonoBehaviour
     string strUrl = string.Empty;
 
     bool bImageLoading = false;
+    WWW www = null;
     int nTargetWidth = 0;
 
     bool bFixScale = false;
@@ -38,8 +39,12 @@ public class YZNetworkResource : MonoBehaviour
         if(bImageLoading)
         {
             // Stops a running load before a new one starts, so an older download cannot replace a
-            // newer image.
+            // newer image; its request is released.
             StopCoroutine("downloadImage");
+            if (www != null)
+            {
+                www.Dispose();
+            }
         }
 
         bImageLoading = true;
@@ -68,7 +73,7 @@ public class YZNetworkResource : MonoBehaviour
         string strPath = YZTools.getRunPathFile(strUrl);
         if (File.Exists(strPath))
         {
-            WWW www = new WWW("file:///"+strPath);
+            www = new WWW("file:///"+strPath);
 
             while(!www.isDone){
                 yield return new WaitForSeconds(0.1f);

@@ -170,6 +170,11 @@ public class YZSwitchWidget : MonoBehaviour
                         currSwitchItem.bottomAnchor.Set(0, 0);
                     }
                 }
+                else
+                {
+                    // Keeps rightWidget indexed as the tabs.
+                    rightWidget.Add(null);
+                }
             }
         }
 

@@ -161,7 +161,7 @@ public class YZWidget : MonoBehaviour
     {
         if (x.depth <= y.depth)
         {
-            return -1;
+            return x.depth == y.depth ? 0 : -1;
         }
         return 1;
     }
@@ -300,15 +300,23 @@ public class YZWidget : MonoBehaviour
             {
                 if (prefab != null)
                 {
-                    bundlePrefab.Add(strKey, prefab);
-                    showWidget<YZLuaSwitchPrefab>(prefab).show(nParam);
+                    bundlePrefab[strKey] = prefab;
+                    YZLuaSwitchPrefab widget = showWidget<YZLuaSwitchPrefab>(prefab);
+                    if (widget != null)
+                    {
+                        widget.show(nParam);
+                    }
                 }
             }));
         }
         else
         {
             goPrefab = bundlePrefab[strKey];
-            showWidget<YZLuaSwitchPrefab>(goPrefab).show(nParam);
+            YZLuaSwitchPrefab widget = showWidget<YZLuaSwitchPrefab>(goPrefab);
+            if (widget != null)
+            {
+                widget.show(nParam);
+            }
         }
     }
     public virtual void showBundleWidget(string strPrefabName)
@@ -321,7 +329,7 @@ public class YZWidget : MonoBehaviour
             {
                 if (prefab != null)
                 {
-                    bundlePrefab.Add(strKey, prefab);
+                    bundlePrefab[strKey] = prefab;
                     showWidget<YZLuaPrefab>(prefab);
                 }
             }));

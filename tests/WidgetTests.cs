@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -127,6 +130,7 @@ public class WidgetTests
         File.WriteAllText(strAssets + "Bundle/wtShop.assetbundle", "wtShop YZLuaPrefab strLuaFile=wt/shop UILabel\n");
         File.WriteAllText(strAssets + "Bundle/wtTabs.assetbundle",
             "wtTabs YZLuaSwitchPrefab strLuaFile=wt/shop strItemName=item strLeftName=left strRightName=right UILabel\n");
+        File.WriteAllText(strAssets + "Bundle/wtPlain.assetbundle", "wtPlain UILabel\n");
         File.WriteAllText(strAssets + "Lua/wt/shop.lua", @"local t = {}
 local function log(self, s) self.lab.text = self.lab.text .. s .. ';' end
 function t.Awake(self, tf) self.lab = tf:GetComponent('UILabel'); log(self, 'Awake') end
@@ -171,9 +175,16 @@ return t
             Assert.Contains(strPair, log.text);
         }
         w.hideBundleWidget("wtTabs");
+
+        // A prefab without the script is shown, loaded and then cached, with nothing to call.
+        w.showBundleSwitchWidget("wtPlain", 1);
+        Assert.True(Scene.runUntil(() => Scene.popup("wtPlain") != null));
+        w.showBundleSwitchWidget("wtPlain", 1);
+        w.hideBundleWidget("wtPlain");
         Scene.run(0.1f);
         File.Delete(strAssets + "Bundle/wtShop.assetbundle");
         File.Delete(strAssets + "Bundle/wtTabs.assetbundle");
+        File.Delete(strAssets + "Bundle/wtPlain.assetbundle");
         Directory.Delete(strAssets + "Lua/wt", true);
     }
 
@@ -186,6 +197,17 @@ return t
         YZTools.destoryLuaObject(go, 1f);
         Assert.True(Scene.runUntil(() => go == null));
         Assert.True(Time.time - fStart >= 1f);
+
+        // A manager whose object is destroyed releases its Lua state.
+        YZLuaManager main = YZLuaManager.getInstance();
+        GameObject goManager = new GameObject("wtLuaManager");
+        YZLuaManager manager = goManager.AddComponent<YZLuaManager>();
+        YZLuaManager.startLuaManager();
+        typeof(YZLuaManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, main);
+        Assert.NotNull(Scene.field(manager, "lua"));
+        UnityEngine.Object.Destroy(goManager);
+        Scene.run(0.05f);
+        Assert.Null(Scene.field(manager, "lua"));
     }
 
     [Fact]
@@ -252,9 +274,14 @@ return t
         child(child(tab, "unselect"), "labUnselect").AddComponent<UILabel>();
         GameObject left = child(root, "left");
         GameObject right = child(root, "right");
-        GameObject[] pages = new GameObject[3];
-        for (int i = 0; i < 3; i++)
+        // The third tab has no child widget.
+        GameObject[] pages = new GameObject[4];
+        for (int i = 0; i < 4; i++)
         {
+            if (i == 2)
+            {
+                continue;
+            }
             pages[i] = child(root, "page" + i);
             pages[i].AddComponent<Page>();
         }
@@ -263,9 +290,9 @@ return t
         set(sw, "left", left.AddComponent<UIGrid>());
         set(sw, "right", right);
         set(sw, "childWidgetPrefab", pages);
-        set(sw, "strTabName", new[] { "A", "B", "C" });
+        set(sw, "strTabName", new[] { "A", "B", "C", "D" });
         set(sw, "filterTab", new[] { 0 });
-        set(sw, "paramList", new[] { 7, -1024, 9 });
+        set(sw, "paramList", new[] { 7, -1024, 9, 11 });
         YZUserInfo info = YZSingleton<YZUserInfo>.getInstance();
         info.setAllFunctionOpen(false);
         try
@@ -284,10 +311,10 @@ return t
             Assert.Equal(new[] { false, true, false }, Array.ConvertAll(shown, p => p.gameObject.activeSelf));
             Assert.Equal(-1024, shown[1].nShown);
 
-            sw.showWidget(2);
+            sw.showWidget(3);
             Assert.False(tabs[1].GetComponent<UIToggle>().value);
             Assert.Equal(new[] { false, false, true }, Array.ConvertAll(shown, p => p.gameObject.activeSelf));
-            Assert.Equal(9, shown[2].nShown);
+            Assert.Equal(11, shown[2].nShown);
         }
         finally
         {
@@ -404,6 +431,18 @@ return t
         Assert.False(sprite.enabled);
         Scene.run(0.5f);
         Assert.Equal(1, nDone);
+
+        // A loop after the one-shot plays; stopped by deactivation, then asked to play while
+        // inactive, it plays when asked again.
+        anim.setAnimation("loop_{0}", 2, 0.1f, true, 0f);
+        anim.playAnimation();
+        Assert.True(Scene.runUntil(() => sprite.spriteName == "loop_2", 1), "the loop plays");
+        go.SetActive(false);
+        anim.playAnimation();
+        go.SetActive(true);
+        sprite.spriteName = "";
+        anim.playAnimation();
+        Assert.True(Scene.runUntil(() => sprite.spriteName == "loop_2", 1), "the loop plays again");
         UnityEngine.Object.Destroy(go);
         Scene.run(0.05f);
     }
@@ -414,12 +453,31 @@ return t
         Scene.start();
         GameObject goHead = new GameObject("wtHead");
         UITexture texHead = goHead.AddComponent<UITexture>();
-        goHead.AddComponent<YZHead>().load("", 1);
+        YZHead head = goHead.AddComponent<YZHead>();
+        head.load("", 1);
         Assert.True(Scene.runUntil(() => texHead.mainTexture != null));
         Assert.Equal("user_1", texHead.mainTexture.name);
 
         // A PNG header is enough for the image's size: 200x50.
         byte[] png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 200, 0, 0, 0, 50 };
+
+        // A second load stops the first: the first's late answer doesn't replace the newer, cached avatar.
+        TcpListener slow = new TcpListener(IPAddress.Loopback, 0);
+        slow.Start();
+        string strCached = YZTools.getUrlMD5("http://wt/cached.png");
+        File.WriteAllBytes(YZTools.getDownloadDir() + strCached + ".png", png);
+        head.load("http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port + "/old.png", 1);
+        head.load("http://wt/cached.png", 1);
+        Assert.True(Scene.runUntil(() => texHead.mainTexture.name == strCached));
+        using (TcpClient client = slow.AcceptTcpClient())
+        {
+            byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + png.Length + "\r\nConnection: close\r\n\r\n");
+            client.GetStream().Write(reply, 0, reply.Length);
+            client.GetStream().Write(png, 0, png.Length);
+        }
+        Scene.runUntil(() => false, 0.5);
+        Assert.Equal(strCached, texHead.mainTexture.name);
+        slow.Stop();
         Directory.CreateDirectory(Scene.strRunPath + "/assets/res/wt");
         File.WriteAllBytes(Scene.strRunPath + "/assets/res/wt/wide.png", png);
         GameObject goPic = new GameObject("wtPicture");

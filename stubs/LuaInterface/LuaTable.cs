@@ -22,6 +22,11 @@ namespace LuaInterface
 
             return kValue.Type == DataType.Function ? new LuaFunction(kValue.Function) : null;
         }
+
+        public void Dispose()
+        {
+            // ToLua frees its reference here; the table is left to the collector.
+        }
     }
 
     public class LuaFunction : IDisposable
