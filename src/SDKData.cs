@@ -153,9 +153,9 @@ public class SDKData
 
          YZTools.pcExecute(() => data.Add("os", "pc")); // 订单给后台同步SDK
 
-         // The order goes to the server as command 1003; payment itself starts later through
-         // pay().
-         YZNetwork.sendNetworkCmd (1003, data);
+         // The order goes to the server as COMM_CREATE_RECHARGE_ORDER; payment itself starts later
+         // through pay().
+         YZNetwork.sendNetworkCmd (Constant.COMM_CREATE_RECHARGE_ORDER, data);
      }
 
     [NoToLuaAttribute]
@@ -244,7 +244,7 @@ public class SDKData
      public void loginSuccess(String param)
      {
          YZDebug.Log("login success -->" + param);
-         YZEvent.pushEvent(118,param);
+         YZEvent.pushEvent(YZEvent.EVENT_LOGIN_SUCCESS,param);
      }
 
      //检测到更新
@@ -252,7 +252,7 @@ public class SDKData
      public void checkUpdateSuccess(String param)
      {
          YZDebug.Log("checkUpdateSuccess-->"+param);
-         YZEvent.pushEvent(116);
+         YZEvent.pushEvent(YZEvent.EVENT_NO_NEED_FORCE_UPGRADE);
      }
      
      //检测应用市场类型
@@ -306,16 +306,16 @@ public class SDKData
 
          Hashtable data = new Hashtable();
          data.Add("uid", YZSingleton<YZUserInfo>.getInstance().getUID());
-         // With no usable share type, command 10102 reports only the uid; otherwise 10103 also
-         // carries the SDK type as key and the share type as value.
+         // With no usable share type, COMM_SHARE_RESULT reports only the uid; otherwise
+         // COMM_SHARE_SUCCEED also carries the SDK type as key and the share type as value.
          if (String.IsNullOrEmpty(strType) || strSDKType == "-1" || strType == "-1")
          {
-             YZNetwork.sendNetworkCmd(10102, data);
+             YZNetwork.sendNetworkCmd(Constant.COMM_SHARE_RESULT, data);
          }
          else
          {
              data.Add(strSDKType, strType);
-             YZNetwork.sendNetworkCmd(10103, data);
+             YZNetwork.sendNetworkCmd(Constant.COMM_SHARE_SUCCEED, data);
          }
      }
 

@@ -53,21 +53,21 @@ public class YZNetwork : AbstractNetCallback {
     }
 
     void OnEnable(){
-        // Command 999 is routed to onReconnectCallback, which raises event 105 for the rest of the
-        // game.
-        regNetworkCmd(999,onReconnectCallback);
-        regNetworkCmd(20000,heartbeanCallback);
-        YZEvent.regEvent<Action>(103,showNetworkErrorWidget);
-        YZEvent.regEvent<Action>(104,hideNetworkErrorWidget);
-        YZEvent.regEvent<Action>(111,reconnectNetwork);
+        // COMM_RECONNECT_DATA is routed to onReconnectCallback, which raises EVENT_RECONNECT_OK for
+        // the rest of the game.
+        regNetworkCmd(Constant.COMM_RECONNECT_DATA,onReconnectCallback);
+        regNetworkCmd(Constant.COMM_HEARTBEAN,heartbeanCallback);
+        YZEvent.regEvent<Action>(YZEvent.EVENT_NETWORK_ERROR,showNetworkErrorWidget);
+        YZEvent.regEvent<Action>(YZEvent.EVENT_NETWORK_OK,hideNetworkErrorWidget);
+        YZEvent.regEvent<Action>(YZEvent.EVENT_RECONNECT_NETWORK,reconnectNetwork);
     }
 
     void OnDestroy(){
-        unregNetworkCmd(999,onReconnectCallback);
-        unregNetworkCmd(20000,heartbeanCallback);
-        YZEvent.unregEvent<Action>(103,showNetworkErrorWidget);
-        YZEvent.unregEvent<Action>(104,hideNetworkErrorWidget);
-        YZEvent.unregEvent<Action>(111,reconnectNetwork);
+        unregNetworkCmd(Constant.COMM_RECONNECT_DATA,onReconnectCallback);
+        unregNetworkCmd(Constant.COMM_HEARTBEAN,heartbeanCallback);
+        YZEvent.unregEvent<Action>(YZEvent.EVENT_NETWORK_ERROR,showNetworkErrorWidget);
+        YZEvent.unregEvent<Action>(YZEvent.EVENT_NETWORK_OK,hideNetworkErrorWidget);
+        YZEvent.unregEvent<Action>(YZEvent.EVENT_RECONNECT_NETWORK,reconnectNetwork);
         sclient.callback_onRecvData-=onRecvData;
         _instance=null;
     }
@@ -143,18 +143,18 @@ public class YZNetwork : AbstractNetCallback {
     [NoToLuaAttribute]
     public void onRecvData(Message msg)
     {
-         // Until dispatch is started, every message except heartbeat 20000 is dropped, not queued.
+         // Until dispatch is started, every message except the heartbeat is dropped, not queued.
          if (!bStartDispatch)
          {
-             if (20000 != msg.nCmdId)
+             if (Constant.COMM_HEARTBEAN != msg.nCmdId)
                  return;
          }
          lock (messageList)
          switch (msg.nCmdId)
          {
              //广播
-             case 101:
-                 // Broadcasts (101) wait in their own queue so that they never run ahead of
+             case Constant.COMM_BROADCAST:
+                 // Broadcasts wait in their own queue so that they never run ahead of
                  // pending command replies.
                  broadcastList.Add(msg);
                  break;
@@ -226,23 +226,23 @@ public class YZNetwork : AbstractNetCallback {
              //离开游戏时间超过3分钟，重启游戏
              if (nStopTime > 0 && nCurTime - nStopTime > 180)
              {
-                 YZEvent.pushEvent(112); 
+                 YZEvent.pushEvent(YZEvent.EVENT_NEED_RELOGIN); 
                  return;
              }
              bOnBackground = false;
              //离开游戏时间超过5秒，重连服务器
              if(nStopTime > 0 && nCurTime - nStopTime > 5)
              {
-                 YZEvent.pushEvent(102);
+                 YZEvent.pushEvent(YZEvent.EVENT_ENTER_FOREGROUND);
              }
          }
          else
          {
              bOnBackground = true;
              nStopTime = YZTools.GetTimeStamp();
-             // The time is stamped before event 101 fires, so listeners already see the new stop
-             // time.
-             YZEvent.pushEvent(101);
+             // The time is stamped before EVENT_ENTER_BACKGROUND fires, so listeners already see the
+             // new stop time.
+             YZEvent.pushEvent(YZEvent.EVENT_ENTER_BACKGROUND);
          }
      }
 
@@ -279,7 +279,7 @@ public class YZNetwork : AbstractNetCallback {
 
      void onReconnectCallback(JsonData data)
      {
-         YZEvent.pushEvent(105);
+         YZEvent.pushEvent(YZEvent.EVENT_RECONNECT_OK);
      }
 
      [NoToLuaAttribute]

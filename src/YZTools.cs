@@ -1298,7 +1298,7 @@ public static class YZTools
     public static void destoryLuaObject(object obj,float fTime)
     {
 
-        YZEvent.pushEvent(2000, obj, fTime);
+        YZEvent.pushEvent(YZEvent.EVENT_DESTORY_OBJECT, obj, fTime);
     }
 
     /// <summary>

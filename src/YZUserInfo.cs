@@ -135,7 +135,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 
 	public void setSex(int nSex) {
 		this.nSex = nSex;
-		YZEvent.pushEvent(202);
+		YZEvent.pushEvent(YZEvent.EVENT_SEX_CHANGE);
 	}
 
 	public string getIcon() {
@@ -144,7 +144,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 
 	public void setIcon(string strIcon) {
 		this.strIcon = strIcon;
-		YZEvent.pushEvent(203);
+		YZEvent.pushEvent(YZEvent.EVENT_ICON_CHANGE);
 	}
 
 	public string getName() {
@@ -153,7 +153,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 
 	public void setName(string strName) {
 		this.strName = strName;
-		YZEvent.pushEvent(201);
+		YZEvent.pushEvent(YZEvent.EVENT_NAME_CHANGE);
 	}
 
 	/// <summary>
@@ -199,7 +199,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 
 	public void setVipLevel(int nVipLevel) {
 		this.nVipLevel = nVipLevel;
-		YZEvent.pushEvent(204);
+		YZEvent.pushEvent(YZEvent.EVENT_VIP_CHANGE);
 	}
 
 	public long getWinTimes() {
@@ -232,7 +232,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 
 	public void setCrystal(long nCrystal) {
 		this.nCrystal = nCrystal;
-		YZEvent.pushEvent(205);
+		YZEvent.pushEvent(YZEvent.EVENT_CRYSTAL_CHANGE);
 	}
 
 	public long getGold() {
@@ -241,7 +241,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 
 	public void setGold(long nGold) {
 		this.nGold = nGold;
-		YZEvent.pushEvent(207);
+		YZEvent.pushEvent(YZEvent.EVENT_GOLD_CHANGE);
 	}
 
 	public long getBankGold() {
@@ -274,7 +274,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 
 	public void setScore(long nScore) {
 		this.nScore = nScore;
-		YZEvent.pushEvent(206);
+		YZEvent.pushEvent(YZEvent.EVENT_SCORE_CHANGE);
 	}
 
 	public long getPayMoney() {
@@ -699,15 +699,15 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 		// Only fields present in the reply are changed, each pushing the same event as its setter.
 		if (data["crystal"] != null) {
 			nCrystal = YZTools.getData<long>(data, "crystal");
-			YZEvent.pushEvent(205);
+			YZEvent.pushEvent(YZEvent.EVENT_CRYSTAL_CHANGE);
 		}
 		if (data["gold"] != null) {
 			nGold = YZTools.getData<long>(data, "gold");
-			YZEvent.pushEvent(207);
+			YZEvent.pushEvent(YZEvent.EVENT_GOLD_CHANGE);
 		}
 		if (data["score"] != null) {
 			nScore = YZTools.getData<long>(data, "score");
-			YZEvent.pushEvent(206);
+			YZEvent.pushEvent(YZEvent.EVENT_SCORE_CHANGE);
 		}
 	}
 
