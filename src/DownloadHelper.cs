@@ -48,7 +48,7 @@ public class DownloadHelper
 				// 停止更新
 				DownloadPools.getInstance().stopPool();
 				// push event
-				YZEvent.pushEvent(YZEventType.RESOURCE_FINISH);
+				YZEvent.pushEvent(YZEventType.DOWNLOAD_FAIL);
 			}
 			// 等待文件写完
 			while (!isDone)
@@ -64,7 +64,7 @@ public class DownloadHelper
 			// 停止更新
 			DownloadPools.getInstance().stopPool();
 			// push event
-			YZEvent.pushEvent(YZEventType.RESOURCE_FINISH);
+			YZEvent.pushEvent(YZEventType.DOWNLOAD_FAIL);
 		}
 	}
 

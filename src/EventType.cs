@@ -22,8 +22,8 @@ public enum EventType
 public class YZEventType
 {
     // A failed download: LoginScene.downLoadFail answers it with its retry prompt.
-    public const int RESOURCE_FINISH    = (int)EventType.DOWNLOAD_FAIL;
+    public const int DOWNLOAD_FAIL      = (int)EventType.DOWNLOAD_FAIL;
 
     // The network error popup's Sure button: YZNetwork reconnects on it.
-    public const int PASSWORD_STATE     = YZEvent.EVENT_RECONNECT_NETWORK;
+    public const int RECONNECT_NETWORK  = YZEvent.EVENT_RECONNECT_NETWORK;
 }

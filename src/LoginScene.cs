@@ -777,11 +777,11 @@ public class LoginScene : MonoBehaviour
     {
         string strTips = "當前網絡狀態較差，請檢查您的網絡設置後重試!";
 
-        YZConfirmWidget cmForumToken = YZWidget.getInstance().showConfirmWidget(strTips, () =>
+        YZConfirmWidget confirmWidget = YZWidget.getInstance().showConfirmWidget(strTips, () =>
         {
             startCheckDomain();
         }, "重試", false);
-        cmForumToken.setTextAlignment(true);
+        confirmWidget.setTextAlignment(true);
     }
 
     void startClientSocket()

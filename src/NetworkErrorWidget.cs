@@ -9,9 +9,9 @@ public class NetworkErrorWidget : MonoBehaviour
 
 	void Awake()
 	{
-		// The Sure button pushes PASSWORD_STATE before it hides this popup.
+		// The Sure button pushes RECONNECT_NETWORK before it hides this popup.
 		YZTools.addButtonDelegate(btnSure, (() => {
-			YZEvent.pushEvent(YZEventType.PASSWORD_STATE);
+			YZEvent.pushEvent(YZEventType.RECONNECT_NETWORK);
 			YZWidget.getInstance().hideNetworkErrorWidget();
 		}));
 	}

@@ -292,11 +292,11 @@ public class YZDatabase
 		
 		WWW www = new WWW(YZTools.checkHttps(strURL));
 		// Busy-waits on the calling thread until GetTimeStamp passes its starting value plus 5.
-		long fDuration = YZTools.GetTimeStamp() + 5;
+		long nEndTime = YZTools.GetTimeStamp() + 5;
 		bool bTimeout = false;
 		while (!www.isDone && !bTimeout)
 		{
-			bTimeout = (YZTools.GetTimeStamp() > fDuration);
+			bTimeout = (YZTools.GetTimeStamp() > nEndTime);
 		}
 		if (bTimeout || !string.IsNullOrEmpty(www.error))
 		{

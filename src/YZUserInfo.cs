@@ -86,7 +86,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 		strPlatID= string.Empty;
 		strCID= string.Empty;
 		strVersion= string.Empty;
-		strLocalIP= string.Empty;
+		strIMSI= string.Empty;
 		strDeviceUID= string.Empty;
 		strModel = string.Empty;
 		strSSID= string.Empty;
@@ -1033,7 +1033,7 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 		strPlatID = YZTools.getData<string>(data, "plat");
 		strCID = YZTools.getData<string>(data, "cid");
 		strVersion = YZTools.getData<string>(data, "version");
-		strLocalIP = YZTools.getData<string>(data, "imsi");
+		strIMSI = YZTools.getData<string>(data, "imsi");
 		strDeviceUID = YZTools.getData<string>(data, "deviceuid");
 		strModel = YZTools.getData<string>(data, "model");
 		strSSID = YZTools.getData<string>(data, "ssid");
@@ -1054,9 +1054,9 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 		return strCID;
 	}
 	
-	string strLocalIP;
+	string strIMSI;
 	public string getIMSI() {
-		return strLocalIP;
+		return strIMSI;
 	}
 	
 	string strDeviceUID;
