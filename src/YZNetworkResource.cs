@@ -114,7 +114,7 @@ public class YZNetworkResource : MonoBehaviour
     {
         // Example: a target of 100 and an image 200 wide give a scale of 0.5, and the image shows
         // 100 wide.
-        float fScaleX = (float)nTargetWidth * 1f / (float)texHead.width;
+        float fScaleX = nTargetWidth * 1f / texHead.width;
         if (fScaleX > 1)
         {
             texHead.transform.localScale = Vector3.one * Math.Max(fScaleX, fScaleX);

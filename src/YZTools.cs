@@ -552,9 +552,7 @@ public static class YZTools
 
     public static string checkHttps(this string strHttps)
     {
-        string strURL = strHttps;
-
-        return strURL;
+        return strHttps;
     }
 
     public static GameObject addButtonDelegate(this GameObject btn, Action action)
@@ -1512,7 +1510,7 @@ public static class YZTools
         String line;
         while ((line = sr.ReadLine()) != null)
         {
-            lines.Add(line.ToString());
+            lines.Add(line);
         }
         sr.Close();
 

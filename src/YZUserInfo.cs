@@ -670,10 +670,9 @@ public class YZUserInfo : YZSingleton<YZUserInfo> {
 	}
 
 	void updateCloseTotal(int nCloseID) {
-		bool isTrue = true;
 		switch (nCloseID) {
 		case 0:
-			setUserLookCardOrGoldUp(isTrue);
+			setUserLookCardOrGoldUp(true);
 			break;
 		case 1:
 			break;
