@@ -235,8 +235,7 @@ public class DownloadPools {
 				}
 			} else {
 				log("download finished:--->" + task.strDest);
-				lock (taskLock)
-				finisheds.Add(task.strMD5);
+				addToFinished(task.strMD5);
 				if (task.callback != null) {
 					task.callback();
 				}
