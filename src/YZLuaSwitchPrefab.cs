@@ -207,35 +207,7 @@ public class YZLuaSwitchPrefab : MonoBehaviour
             return string.Empty;
         }
 
-        System.Text.StringBuilder sb = new System.Text.StringBuilder("{");
-
-        // Hashtable order is not fixed, so the key order in the JSON text can vary.
-        foreach (System.Collections.DictionaryEntry item in data)
-        {
-            string key = item.Key.ToString();
-            object value = item.Value;
-            sb.Append("\"" + key + "\":\"" + filterChar(value + string.Empty) + "\",");
-        }
-
-        // Removes the trailing comma after the last pair.
-        sb.Remove(sb.Length - 1, 1);
-        sb.Append("}");
-
-        return JsonMapper.ToObject(sb.ToString());
-    }
-
-    /// <summary>
-    /// Escapes backslashes, line breaks and double quotes; values are passed through otherwise
-    /// unchanged.
-    /// </summary>
-    private string filterChar(string value)
-    {
-        value = value.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r");
-        if (value.Contains("\""))
-        {
-            return value.Replace("\"", "\\\"");
-        }
-
-        return value;
+        // The same JSON text as YZTools.mapToJson builds, read back as JsonData.
+        return JsonMapper.ToObject(YZTools.mapToJson(data));
     }
 }
